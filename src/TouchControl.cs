@@ -1,0 +1,41 @@
+using UnityEngine;
+
+public class TouchControl : MonoBehaviour
+{
+
+    private Vector2 firstPressPos;
+    private Vector2 secondPressPos;
+    private Vector2 currentSwipe;
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+        if (Input.touches.Length > 0)
+        {
+            for (int i = 0; i < Input.touchCount; i++)
+            {
+                Touch t = Input.GetTouch(i);
+                if (t.phase == TouchPhase.Began)
+                {
+                    firstPressPos = new Vector2(t.position.x, t.position.y);
+                }
+                if (t.phase == TouchPhase.Ended)
+                {
+                    secondPressPos = new Vector2(t.position.x, t.position.y);
+                    currentSwipe = new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
+
+                    // Make it into a unit vector
+                    currentSwipe.Normalize();
+                    if (currentSwipe.y < 0 && currentSwipe.x > -0.5f && currentSwipe.x < 0.5f)
+                    {
+                    }
+                }
+            }
+        }
+    }
+
+}
