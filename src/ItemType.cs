@@ -1,0 +1,6 @@
+public enum ItemType {
+	Gem,
+	HealthPotion,
+	ManaPotion,
+	Weapon
+}

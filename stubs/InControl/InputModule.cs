@@ -1,0 +1,47 @@
+// Stand-in for the InControl asset (Gallant Games): input devices, the InputManager's device events
+// (never raised: no device is attached here) and the UI input module that submits and cancels.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace InControl
+{
+    public class InputDevice
+    {
+        public InputDevice(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    public static class InputManager
+    {
+#pragma warning disable CS0067 // no device is ever attached, detached or switched here
+        public static event Action<InputDevice> OnDeviceAttached;
+        public static event Action<InputDevice> OnDeviceDetached;
+        public static event Action<InputDevice> OnActiveDeviceChanged;
+#pragma warning restore CS0067
+    }
+
+    /// <summary>Sends submit and cancel to the event system's selected object when their actions are pressed.</summary>
+    public class InControlInputModule : MonoBehaviour
+    {
+        public PlayerAction SubmitAction { get; set; }
+        public PlayerAction CancelAction { get; set; }
+        public PlayerTwoAxisAction MoveAction { get; set; }
+
+        void Update()
+        {
+            var eventSystem = EventSystem.current;
+            var selected = eventSystem != null ? eventSystem.currentSelectedGameObject : null;
+            if (selected == null) return;
+            if (SubmitAction != null && SubmitAction.WasPressed)
+                foreach (var handler in selected.GetComponents<ISubmitHandler>())
+                    if (Receives(handler)) handler.OnSubmit(new BaseEventData(eventSystem));
+            if (CancelAction != null && CancelAction.WasPressed)
+                foreach (var handler in selected.GetComponents<ICancelHandler>())
+                    if (Receives(handler)) handler.OnCancel(new BaseEventData(eventSystem));
+        }
+
+        // As Unity's event execution: only enabled behaviours on active objects receive events.
+        static bool Receives(object handler) { return !(handler is Behaviour b) || b.isActiveAndEnabled; }
+    }
+}
