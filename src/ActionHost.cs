@@ -220,6 +220,15 @@ public class ActionHost : MonoBehaviour, IEquatable<ActionHost> {
         if (!Physics.Raycast(blockTransform.GetComponent<Collider>().bounds.center, new Vector3(direction.x, 0, direction.z), out hit, rayCheckDistance, (1 << LayerMask.NameToLayer("Obstacle"))))
         {
             Debug.Log("Nothing blocked moving of block");
+            ActionManager.Instance.IsMovingBlock = true;
+            while (elapsedTime < totalMoveTime)
+            {
+                elapsedTime += Time.deltaTime;
+                blockTransform.position = Vector3.Lerp(blockStartPos, blockTargetPos, elapsedTime / totalMoveTime);
+                PlayerManager.Instance.transform.position = Vector3.Lerp(playerStartPos, playerTargetPos, elapsedTime / totalMoveTime);
+                yield return null;
+            }
+            ActionManager.Instance.IsMovingBlock = false;
         }
         else
         {

@@ -47,6 +47,11 @@ public class ActionManager: MonoBehaviour
 	    instance = this;
 	}
 
+	void Update ()
+	{
+		ProcessInput ();
+	}
+
 	/// <summary>
 	/// Returns IsProcessing so the caller can tell whether an action is still in progress.
 	/// </summary>

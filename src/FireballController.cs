@@ -38,7 +38,7 @@ public class FireballController : BaseWeaponController {
 		
 		AudioManager.Instance.PlayAttack(attackStartSound);
 		// Ends the fireball after 3 seconds if no hit ends it sooner.
-		PathologicalGames.PoolManager.Pools["Particles"].Despawn(this.transform, 3.0f);
+		PathologicalGames.PoolManager.Pools["Items"].Despawn(this.transform, 3.0f);
 	}
 	
 	/// <summary>

@@ -20,6 +20,7 @@ public class GameDataManager : MonoBehaviour {
 	void Awake()
 	{
 		instance = this;
+		LoadSaveData();
 	}
 
 	void LoadSaveData()

@@ -57,6 +57,7 @@ namespace UnityEngine
         /// <summary>Clears the world: no objects, time at zero, no keys held.</summary>
         public static void Reset()
         {
+            foreach (var go in objects.ToList()) DestroyNow(go);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             Time.time = Time.unscaledTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1f;
             Time.scaledDelta = Time.unscaledDeltaTime = 0; fixedAccumulator = 0;
