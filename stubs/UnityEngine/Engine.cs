@@ -48,6 +48,7 @@ namespace UnityEngine
         static readonly List<(Object target, float time)> destroys = new List<(Object, float)>();
         static int order;
         static bool building;
+        static int sceneStart;
         static bool inEndOfFrame;
         static float fixedAccumulator;
 
@@ -68,11 +69,11 @@ namespace UnityEngine
         }
 
         /// <summary>While a scene is built, Awake waits until EndScene, as Unity sets every field before Awake.</summary>
-        public static void BeginScene() { building = true; }
+        public static void BeginScene() { building = true; sceneStart = objects.Count; }
         public static void EndScene()
         {
             building = false;
-            foreach (var go in objects.ToList()) if (go.inScene && go.activeInHierarchy) Activated(go);
+            foreach (var go in objects.Skip(sceneStart).ToList()) if (go.inScene && go.activeInHierarchy) Activated(go);
         }
 
         /// <summary>Keeps an object (and its children) out of the running scene, as a prefab asset.</summary>
