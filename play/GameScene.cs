@@ -154,7 +154,7 @@ public static class GameScene
         guiManager.introDialogueTrigger = Box(Make("IntroDialogueTrigger", null, 500, 1), 1, 2, true);
         guiManager.finalBossDialogueTrigger = Box(Make("FinalBossDialogueTrigger", null, 600, 1), 1, 2, true);
 
-        var levelManager = Make("LevelManager").AddComponent<LevelManager>();
+        var levelManager = Make("LevelManager", null, 0, 1).AddComponent<LevelManager>();
         levelManager.playerManager = playerManager;
         levelManager.guiManager = guiManager;
         levelManager.weapons = new GameObject[0];
