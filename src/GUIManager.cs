@@ -354,6 +354,7 @@ public class GUIManager : MonoBehaviour {
 		if(!isBusy)
 		{
 			isBusy = true;
+			atStart = false;
 
 			AudioManager.Instance.StopMusic();
 			AudioManager.Instance.PlayUISound(soundStart);
@@ -600,6 +601,7 @@ public class GUIManager : MonoBehaviour {
 
 		UpdateHealth (PlayerManager.Instance.currentHealth,PlayerManager.Instance.maxHealth);
 		UpdateMana (PlayerManager.Instance.currentMana,PlayerManager.Instance.maxMana);
+		GameDataManager.GemsCollected = 0;
 		UpdateGems (0);
 
 		//Facing

@@ -1,5 +1,5 @@
 // Stand-in for the InControl asset (Gallant Games): input devices, the InputManager's device events
-// (never raised: no device is attached here) and the UI input module that submits and cancels.
+// (no gamepad is attached here unless AttachDevice is called) and the UI input module that submits and cancels.
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,11 +14,14 @@ namespace InControl
 
     public static class InputManager
     {
-#pragma warning disable CS0067 // no device is ever attached, detached or switched here
         public static event Action<InputDevice> OnDeviceAttached;
         public static event Action<InputDevice> OnDeviceDetached;
+#pragma warning disable CS0067 // the active device never switches here
         public static event Action<InputDevice> OnActiveDeviceChanged;
 #pragma warning restore CS0067
+
+        public static void AttachDevice(InputDevice device) { if (OnDeviceAttached != null) OnDeviceAttached(device); }
+        public static void DetachDevice(InputDevice device) { if (OnDeviceDetached != null) OnDeviceDetached(device); }
     }
 
     /// <summary>Sends submit and cancel to the event system's selected object when their actions are pressed.</summary>
