@@ -1,22 +1,12 @@
 using UnityEngine;
 
-public class ItemHover : MonoBehaviour {
-
-    public BaseWeaponController weapon;    
+public class ItemHover : WeaponDrop {
 
     PlayerManager player;
 
     Rigidbody2D body;
     
     GameObject parentName;
-
-    public float speed;
-    public float angle;
-    public int value;
-    public int pickupSound;
-    public GameObject effect;
-    
-    public bool fromPlayer;
     
     Collider2D TriggerBox;
 

@@ -37,6 +37,7 @@ namespace PathologicalGames
         public string poolName = "";
         readonly List<Transform> spawned = new List<Transform>();
         readonly Dictionary<Transform, Transform> prefabOf = new Dictionary<Transform, Transform>();
+        readonly Dictionary<Transform, int> spawnCount = new Dictionary<Transform, int>();
 
         void Awake()
         {
@@ -64,6 +65,7 @@ namespace PathologicalGames
                 instance.gameObject.SetActive(true);
             }
             spawned.Add(instance);
+            spawnCount[instance] = spawnCount.TryGetValue(instance, out int count) ? count + 1 : 1;
             instance.BroadcastMessage("OnSpawned", this, SendMessageOptions.DontRequireReceiver);
             return instance;
         }
@@ -85,10 +87,13 @@ namespace PathologicalGames
             StartCoroutine(DespawnLater(instance, seconds));
         }
 
+        /// <summary>Only the spawn it was asked for: not one that was despawned and handed out again meanwhile.</summary>
         IEnumerator DespawnLater(Transform instance, float seconds)
         {
+            int spawn;
+            spawnCount.TryGetValue(instance, out spawn);
             yield return new WaitForSeconds(seconds);
-            if (spawned.Contains(instance)) Despawn(instance);
+            if (spawned.Contains(instance) && spawnCount[instance] == spawn) Despawn(instance);
         }
 
         public void DespawnAll()
