@@ -51,7 +51,7 @@ public class PlayerMotor : MonoBehaviour {
 		// With minJumpHeight 0.5 this is sqrt(2*22.2*0.5) ≈ 4.7.
 		minJumpVelocity = Mathf.Sqrt (2 * Mathf.Abs (gravity) * minJumpHeight);
 		
-		// playerControls must be assigned before Awake or this line throws.
+		playerControls = PlayerControls.Default;
 		Debug.Log (playerControls.Actions.Count);
 
 	}

@@ -482,7 +482,7 @@ public class PlayerTests
         var go = Make("Hero", null, x, 3.5f, null, 0, typeof(Prime31.CharacterController2D), typeof(Animator));
         Box(go, 1, 2);
         go.GetComponent<Prime31.CharacterController2D>().collisionMask = 1 << Ground;
-        if (go.AddComponent<T>() is PlayerMotor m) m.playerControls = PlayerControls.Default;
+        go.AddComponent<T>();
         Engine.EndScene();
         Play.Keys("-", 10);
         return go.transform;
