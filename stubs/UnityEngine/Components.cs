@@ -22,9 +22,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
     }
 
     public class Shader : Object
@@ -47,7 +45,6 @@ namespace UnityEngine
         public Material material { get { return rendererMaterial ?? (rendererMaterial = new Material(Shader.Find("Sprites/Default"))); } set { rendererMaterial = value; } }
         public Material sharedMaterial { get { return rendererMaterial; } set { rendererMaterial = value; } }
         public string sortingLayerName { get { return sortingLayer; } set { sortingLayer = value; } }
-        public int sortingOrder { get; set; }
     }
 
     public class SpriteRenderer : Renderer
@@ -103,9 +100,6 @@ namespace UnityEngine
         }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
         public void SetTrigger(string name) { triggers.Add(name); Enter(name); }
         public void ResetTrigger(string name) { triggers.Remove(name); }
         public bool IsTriggerSet(string name) { return triggers.Contains(name); }
@@ -192,7 +186,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float orthographicSize { get; set; } = 5f;
     }
 
     public class Canvas : Behaviour
@@ -237,11 +230,9 @@ namespace UnityEngine
         internal static void SetKeys(IEnumerable<KeyCode> keys) { requested = new HashSet<KeyCode>(keys); }
         internal static void BeginFrame() { previous = current; current = new HashSet<KeyCode>(requested); }
 
-        public static bool anyKey { get { return current.Count > 0; } }
         public static bool GetKey(KeyCode key) { return current.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return current.Contains(key) && !previous.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !current.Contains(key) && previous.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 
         public static float GetAxisRaw(string axisName)
         {
@@ -252,22 +243,16 @@ namespace UnityEngine
             }
             throw new ArgumentException("Input Axis " + axisName + " is not setup.");
         }
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
         static KeyCode[] Button(string buttonName)
         {
             switch (buttonName)
             {
                 case "Jump": return new[] { KeyCode.Space };
-                case "Fire1": return new[] { KeyCode.LeftControl, KeyCode.Mouse0 };
-                case "Fire2": return new[] { KeyCode.LeftAlt, KeyCode.Mouse1 };
                 case "Fire3": return new[] { KeyCode.LeftShift, KeyCode.Mouse2 };
-                case "Submit": return new[] { KeyCode.Return, KeyCode.Space };
-                case "Cancel": return new[] { KeyCode.Escape };
             }
             throw new ArgumentException("Input Button " + buttonName + " is not setup.");
         }
-        public static bool GetButton(string buttonName) { return Button(buttonName).Any(GetKey); }
         public static bool GetButtonDown(string buttonName) { return Button(buttonName).Any(GetKeyDown); }
         public static bool GetButtonUp(string buttonName) { return Button(buttonName).Any(GetKeyUp); }
 
@@ -316,9 +301,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        readonly EventSystem system;
-        public GameObject selectedObject { get { return system != null ? system.currentSelectedGameObject : null; } }
-        public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class EventSystem : Behaviour

@@ -21,13 +21,6 @@ namespace UnityEngine
         /// <summary>Host call: names a user layer, as a project's layer settings do.</summary>
         public static void SetLayerName(int layer, string name) { names[layer] = name; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return names[layer] ?? ""; }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames) { int layer = NameToLayer(n); if (layer >= 0) mask |= 1 << layer; }
-            return mask;
-        }
     }
 
     public struct Bounds
@@ -41,10 +34,6 @@ namespace UnityEngine
         public bool Contains(Vector3 point)
         {
             return point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
-        }
-        public bool Intersects(Bounds other)
-        {
-            return min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y && min.z <= other.max.z && max.z >= other.min.z;
         }
 
         /// <summary>Slab test: distance along a normalized ray to the box, or -1 when missed.</summary>
@@ -73,7 +62,6 @@ namespace UnityEngine
     }
 
     public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public class Rigidbody2D : Component
     {
@@ -88,7 +76,6 @@ namespace UnityEngine
         public float mass { get { return bodyMass; } set { bodyMass = value; } }
         public float gravityScale { get { return bodyGravityScale; } set { bodyGravityScale = value; } }
         public bool isKinematic { get { return kinematic; } set { kinematic = value; } }
-        public RigidbodyType2D bodyType { get { return kinematic ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } set { kinematic = value != RigidbodyType2D.Dynamic; } }
         public Vector2 position { get { return transform.position; } }
 
         public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
@@ -130,7 +117,6 @@ namespace UnityEngine
         public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit2D
@@ -139,7 +125,6 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public float fraction { get; internal set; }
         public Transform transform { get { return collider ? collider.transform : null; } }
         public Rigidbody2D rigidbody { get { return collider ? collider.attachedRigidbody : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider; }
@@ -148,20 +133,11 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Vector2 gravity = new Vector2(0f, -9.81f);
-        public static bool queriesHitTriggers = true;
         const float Contact = 0.005f;
         static readonly HashSet<(Collider2D, Collider2D)> triggerPairs = new HashSet<(Collider2D, Collider2D)>();
         static readonly HashSet<(Collider2D, Collider2D)> contactPairs = new HashSet<(Collider2D, Collider2D)>();
-        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
-        internal static void Reset() { triggerPairs.Clear(); contactPairs.Clear(); ignoredLayers.Clear(); gravity = new Vector2(0f, -9.81f); }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { ignoredLayers.Add((layer1, layer2)); ignoredLayers.Add((layer2, layer1)); }
-            else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignoredLayers.Contains((layer1, layer2)); }
+        internal static void Reset() { triggerPairs.Clear(); contactPairs.Clear(); gravity = new Vector2(0f, -9.81f); }
 
         static List<Collider2D> Colliders()
         {
@@ -182,11 +158,11 @@ namespace UnityEngine
             float bestDistance = float.PositiveInfinity;
             foreach (var c in Colliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !queriesHitTriggers)) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 float d = c.bounds.Intersect(origin, dir, out var normal, 2);
                 if (d < 0 || d > distance || d >= bestDistance) continue;
                 bestDistance = d;
-                best = new RaycastHit2D { collider = c, distance = d, point = origin + dir * d, normal = normal, fraction = float.IsInfinity(distance) ? 0 : d / distance };
+                best = new RaycastHit2D { collider = c, distance = d, point = origin + dir * d, normal = normal };
             }
             return best;
         }
@@ -195,15 +171,13 @@ namespace UnityEngine
         {
             foreach (var c in Colliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !queriesHitTriggers)) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Bounds b = c.bounds;
                 float dx = point.x - Mathf.Clamp(point.x, b.min.x, b.max.x), dy = point.y - Mathf.Clamp(point.y, b.min.y, b.max.y);
                 if (dx * dx + dy * dy <= radius * radius) return c;
             }
             return null;
         }
-
-        static bool Ignored(Collider2D a, Collider2D b) { return ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)); }
 
         /// <summary>The physics step: integrate bodies, stop dynamic ones at solid colliders, then send collision and trigger messages.</summary>
         internal static void Simulate(float dt)
@@ -227,7 +201,6 @@ namespace UnityEngine
                     foreach (var mine in own)
                         foreach (var other in solids)
                         {
-                            if (Ignored(mine, other)) continue;
                             Bounds a = mine.bounds, b = other.bounds;
                             if (!Overlap(a, b)) continue;
                             Vector3 push = Vector3.zero;
@@ -247,7 +220,7 @@ namespace UnityEngine
                 {
                     Collider2D a = colliders[i], b = colliders[j];
                     Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if ((ra == null && rb == null) || ra == rb || Ignored(a, b)) continue;
+                    if ((ra == null && rb == null) || ra == rb) continue;
                     if (a.isTrigger || b.isTrigger) { if (Overlap(a.bounds, b.bounds)) triggering.Add((a, b)); }
                     else if (((ra && !ra.isKinematic) || (rb && !rb.isKinematic)) && Overlap(a.bounds, b.bounds, Contact)) touching.Add((a, b));
                 }
@@ -284,8 +257,7 @@ namespace UnityEngine
             object argument = other;
             if (collision)
             {
-                var rb = self.attachedRigidbody;
-                argument = new Collision2D { collider = other, otherCollider = self, relativeVelocity = (rb ? rb.velocity : Vector2.zero) };
+                argument = new Collision2D { collider = other, otherCollider = self };
             }
             foreach (var behaviour in self.gameObject.components.OfType<MonoBehaviour>().ToList())
                 if (!behaviour.destroyed && self.Live && other.Live) Messages.Call(behaviour, message, argument, true);
