@@ -137,9 +137,9 @@ public static class GameScene
         guiManager.playerHealthHud = guiManager.MenuPanels[11];
         var hud = guiManager.MenuPanels[11].transform;
         guiManager.SliderHP = Make("HP", hud, 0, 0, null, 0, typeof(Slider)).GetComponent<Slider>();
-        guiManager.SliderHP.maxValue = guiManager.SliderHP.value = playerManager.maxHealth;
+        guiManager.SliderHP.value = guiManager.SliderHP.maxValue = playerManager.maxHealth;
         guiManager.SliderMP = Make("MP", hud, 0, 0, null, 0, typeof(Slider)).GetComponent<Slider>();
-        guiManager.SliderMP.maxValue = guiManager.SliderMP.value = playerManager.maxMana;
+        guiManager.SliderMP.value = guiManager.SliderMP.maxValue = playerManager.maxMana;
         guiManager.GemText = Make("Gems", hud, 0, 0, null, 0, typeof(Text)).GetComponent<Text>();
         guiManager.CurrentWeapon = guiManager.CurrentWepIcon = Make("CurrentWeapon", hud, 0, 0, null, 0, typeof(Image));
         guiManager.CurrentWeapon.GetComponent<Image>().sprite = Art("NoWeapon");

@@ -12,6 +12,10 @@ public class DialogueManager : MonoBehaviour {
 	// The frame Begin ran, so the press that started a dialogue does not also skip its first line.
 	int beginFrame;
 
+	// Set when the last line is passed; LateUpdate ends the dialogue after every Update of that frame,
+	// so the press that closes it does not also jump.
+	bool isEnding;
+
 	public static DialogueManager Instance
 	{
 		get
@@ -48,11 +52,20 @@ public class DialogueManager : MonoBehaviour {
 		}
 	}
 
+	void LateUpdate()
+	{
+		if (isEnding)
+		{
+			isEnding = false;
+			End();
+		}
+	}
+
 	void ShowLine()
 	{
 		if (VD.nodeData.isEnd)
 		{
-			End();
+			isEnding = true;
 			return;
 		}
 		Debug.Log("Dialogue: " + VD.nodeData.text);

@@ -132,7 +132,7 @@ public class GUIManager : MonoBehaviour {
 		pauseEndPos = new Vector2 (80, 0);
 
 		//Hud
-		GemText.text = "" + collectedGems;
+		UpdateGems(GameDataManager.GemsCollected);
 
 		// Submit, cancel and move for the UI event system are mapped to Jump, Dash and Move, so
 		// menus follow the same bindings as gameplay.
@@ -184,7 +184,7 @@ public class GUIManager : MonoBehaviour {
 
 		// Holding Start for resetPressedTime (3 s) of unscaled time returns to title; unscaled
 		// time keeps counting while paused at timeScale 0.
-		if (!atStart && playerControls.Start.IsPressed) {
+		if (isIngame && playerControls.Start.IsPressed) {
 			currentResetPressedTime += Time.unscaledDeltaTime;
 
 			if (currentResetPressedTime >= resetPressedTime) {
@@ -199,7 +199,7 @@ public class GUIManager : MonoBehaviour {
 
 		// WasPressed fires on the press frame, so a long hold both toggles pause and, after 3 s,
 		// returns to title.
-		if(!atStart && playerControls.Start.WasPressed)
+		if(isIngame && playerControls.Start.WasPressed)
 		{
 			PauseButton ();
 

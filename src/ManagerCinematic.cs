@@ -113,8 +113,8 @@ public class ManagerCinematic : MonoBehaviour
 				Transform target = _currentActions[i].Target;
 
 				ActiveAction = _currentActions[i];
-				// Every step except the last waits for outside code to clear _waitForNextAction
-				// before the next begins.
+				// Every step except the last waits until _waitForNextAction is cleared (a walk
+				// clears it when it ends) before the next begins.
 				_waitForNextAction = i < _currentActions.Count - 1;
 				
 				switch (_currentActions[i].Action)
@@ -147,6 +147,7 @@ public class ManagerCinematic : MonoBehaviour
 							yield return new WaitForEndOfFrame();
 
 						}
+						_waitForNextAction = false;
 						
 						break;
 						

@@ -177,10 +177,12 @@ public class MenuAndSystemTests
         log = Play.Logged(() => { Play.Keys("Space", 1); Play.Keys("-", 1); });
         Assert.Contains("Dialogue: Farewell", log);
         Assert.True(DialogueManager.Instance.IsDialogueActive);
+        float y = pm.transform.position.y;
         Play.Keys("Space", 1);
-        Play.Keys("-", 1);
+        Play.Keys("-", 10);
         Assert.False(DialogueManager.Instance.IsDialogueActive);
         Assert.True(pm.IsInputEnabled);
+        Assert.Equal(y, pm.transform.position.y, 2);
         Play.Keys("D", 20);
         Assert.True(pm.transform.position.x > x + 1);
     }
@@ -195,7 +197,8 @@ public class MenuAndSystemTests
         float x = pm.transform.position.x;
         cinematic.Begin(new List<ManagerCinematic.CinematicAction> {
             new ManagerCinematic.CinematicAction(A),
-            new ManagerCinematic.CinematicAction(M, 0.4f, null, Vector3.left, 1f) });
+            new ManagerCinematic.CinematicAction(M, 0.4f, null, Vector3.left, 1f),
+            new ManagerCinematic.CinematicAction(M, 0, null, Vector3.right, 0.2f) });
         Assert.False(pm.IsInputEnabled);
         Play.Keys("D", 15);
         Assert.Equal(A, cinematic.ActiveAction.Action);
@@ -204,7 +207,7 @@ public class MenuAndSystemTests
         Assert.Equal(M, cinematic.ActiveAction.Action);
         Assert.True(pm.transform.position.x < x - 1);
         Assert.True(cinematic.IsPlaying);
-        Play.Keys("-", 30);
+        Play.Keys("-", 40);
         Assert.False(cinematic.IsPlaying);
         Assert.True(pm.IsInputEnabled);
         x = pm.transform.position.x;

@@ -20,5 +20,7 @@ public class SaveTests
         GameScene.Build();
         Assert.Equal(42, GameDataManager.GemsCollected);
         Assert.Equal(new Vector3(1, 2, 3), GameDataManager.PlayerPosition);
+        Play.Keys("-", 1);
+        Assert.Equal("42", GUIManager.Instance.GemText.text);
     }
 }

@@ -7,9 +7,14 @@ public class StartTests
     public void Job01_TitleThenSpaceStartsARunWithTheWalkIn()
     {
         GameScene.Build();
-        Play.Keys("-", 250);
+        Play.Keys("-", 50);
+        Play.Keys("Return", 1);
+        Play.Keys("-", 199);
+        Assert.Equal(1f, Time.timeScale);
         Assert.Equal("title", IntroloopPlayer.Instance.Current.name);
         var gui = GUIManager.Instance;
+        Assert.Equal(PlayerManager.Instance.maxHealth, gui.SliderHP.value);
+        Assert.Equal(PlayerManager.Instance.maxMana, gui.SliderMP.value);
         Play.Keys("Space", 1);
         Play.Keys("-", 70);
         Assert.Equal(1f, gui.MenuPanels[11].alpha);

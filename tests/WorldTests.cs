@@ -449,6 +449,7 @@ public class WorldTests
 		WalkTo(19.5f);
 		Assert.True(gate.IsOpen);
 		onDeath.FireTrigger();
+		onDeath.gameObject.SetActive(false); // as an enemy back in its pool
 		Assert.Null(Music);
 		Play.Keys("-", 2);
 		Assert.False(gate.IsOpen);

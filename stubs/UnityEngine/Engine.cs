@@ -115,7 +115,7 @@ namespace UnityEngine
                 if (Time.time >= invoke.time)
                 {
                     invokes.Remove(invoke);
-                    if (invoke.target && invoke.target.gameObject.activeInHierarchy) Messages.Call(invoke.target, invoke.method);
+                    if (invoke.target) Messages.Call(invoke.target, invoke.method);
                 }
             Animator.RunEvents();
             foreach (var b in Behaviours()) if (b.started && Runs(b)) Call(b, "LateUpdate");
