@@ -335,7 +335,7 @@ public class MenuAndSystemTests
     }
 
     [Fact]
-    public void Job18_DefaultKeysDriveTheirActionsAndMoveHasTwoAxes()
+    public void Job18_DefaultKeysAndPadControlsDriveTheirActionsAndMoveHasTwoAxes()
     {
         GameScene.Build();
         var c = PlayerControls.Default;
@@ -360,10 +360,21 @@ public class MenuAndSystemTests
         Play.Keys("A+D", 1);
         Assert.Equal(0f, c.Move.X);
         Play.Keys("-", 1);
+        Play.Keys("-", 250);
         var pad = new InputDevice("Pad");
-        string log = Play.Logged(() => { InputManager.AttachDevice(pad); InputManager.DetachDevice(pad); });
+        string log = Play.Logged(() =>
+        {
+            InputManager.AttachDevice(pad);
+            pad.SetControl(InputControlType.Action1, 1);
+            Play.Keys("-", 1);
+            Assert.True(c.Jump.IsPressed);
+            InputManager.DetachDevice(pad);
+        });
         Assert.Contains("Attached: Pad", log);
+        Assert.Contains("Switched: Pad", log);
+        Assert.Contains("GuiManager.FadeInMenu: Panel6", log);
         Assert.Contains("Detatched: Pad", log);
+        Assert.False(c.Jump.IsPressed);
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the InControl asset (Gallant Games): keys, controls and mouse buttons, and the binding
-// sources that read them. Keys read the engine's keyboard; no gamepad is attached here, so controls read 0.
+// sources that read them. Keys read the engine's keyboard; controls read the active device, 0 while none is.
 using System;
 using UnityEngine;
 
@@ -87,8 +87,8 @@ namespace InControl
 
         public override string Name { get { return control.ToString(); } }
         public override string DeviceName { get { return "Controller"; } }
-        internal override float Value { get { return 0f; } }
-        internal override float LastValue { get { return 0f; } }
+        internal override float Value { get { var device = InputManager.ActiveDevice; return device == null ? 0f : device.Value(control); } }
+        internal override float LastValue { get { var device = InputManager.ActiveDevice; return device == null ? 0f : device.LastValue(control); } }
 
         public override bool Equals(BindingSource other) { return other is DeviceBindingSource d && d.control == control; }
         public override int GetHashCode() { return control.GetHashCode(); }
