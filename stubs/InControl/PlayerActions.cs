@@ -24,7 +24,7 @@ namespace InControl
 
         protected PlayerAction CreatePlayerAction(string name)
         {
-            var action = new PlayerAction(name);
+            var action = new PlayerAction();
             actions.Add(action);
             return action;
         }
@@ -39,9 +39,7 @@ namespace InControl
     {
         readonly List<BindingSource> bindings = new List<BindingSource>();
 
-        internal PlayerAction(string name) { Name = name; }
-
-        public string Name { get; }
+        internal PlayerAction() { }
 
         /// <summary>The value must exceed this for the action to count as pressed.</summary>
         public float StateThreshold { get; set; }

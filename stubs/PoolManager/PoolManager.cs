@@ -27,7 +27,6 @@ namespace PathologicalGames
             }
         }
 
-        public bool ContainsKey(string poolName) { return pools.ContainsKey(poolName) && pools[poolName]; }
         internal void Add(SpawnPool pool) { pools[pool.poolName] = pool; }
     }
 

@@ -9,7 +9,6 @@ namespace CreativeSpore.SuperTilemapEditor
         public Material Material
         {
             get { return material ?? (material = new Material(Shader.Find("Sprites/Default"))); }
-            set { material = value; }
         }
     }
 }

@@ -15,9 +15,7 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public int width { get; }
-        public int height { get; }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
@@ -101,7 +99,6 @@ namespace UnityEngine
         public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetTrigger(string name) { triggers.Add(name); Enter(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
         public bool IsTriggerSet(string name) { return triggers.Contains(name); }
         public void Play(string stateName) { Enter(stateName); }
         public void Play(int stateNameHash) { Play(hashes.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString()); }
@@ -173,9 +170,7 @@ namespace UnityEngine
 
         public float duration { get { return systemDuration; } set { systemDuration = value; } }
         public bool enableEmission { get { return emission; } set { emission = value; } }
-        public bool isPlaying { get { return IsAlive(false); } }
         public void Play() { playing = true; startedAt = Time.time; }
-        public void Stop() { playing = false; }
         public bool IsAlive(bool withChildren = true)
         {
             bool alive = playing && Time.time < startedAt + duration;
@@ -216,7 +211,6 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -266,7 +260,6 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public Color color { get; set; } = Color.white;
     }
 
     public class Image : Graphic
@@ -283,12 +276,10 @@ namespace UnityEngine.UI
 
     public class Slider : Behaviour
     {
-        [SerializeField] float min;
         [SerializeField] float max = 1f;
         [SerializeField] float current;
-        public float minValue { get { return min; } set { min = value; this.value = current; } }
         public float maxValue { get { return max; } set { max = value; this.value = current; } }
-        public float value { get { return current; } set { current = Mathf.Clamp(value, min, max); } }
+        public float value { get { return current; } set { current = Mathf.Clamp(value, 0f, max); } }
     }
 }
 

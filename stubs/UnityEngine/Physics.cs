@@ -28,7 +28,7 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
+        public Vector3 size { get { return extents * 2f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
         public bool Contains(Vector3 point)
@@ -76,7 +76,6 @@ namespace UnityEngine
         public float mass { get { return bodyMass; } set { bodyMass = value; } }
         public float gravityScale { get { return bodyGravityScale; } set { bodyGravityScale = value; } }
         public bool isKinematic { get { return kinematic; } set { kinematic = value; } }
-        public Vector2 position { get { return transform.position; } }
 
         public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
         {
@@ -113,20 +112,14 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
-        public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform { get { return collider ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider ? collider.attachedRigidbody : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider; }
     }
 
@@ -149,8 +142,6 @@ namespace UnityEngine
             return a.min.x < b.max.x + margin && a.max.x > b.min.x - margin && a.min.y < b.max.y + margin && a.max.y > b.min.y - margin;
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, -1); }
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, -1); }
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             var best = new RaycastHit2D();
@@ -162,7 +153,7 @@ namespace UnityEngine
                 float d = c.bounds.Intersect(origin, dir, out var normal, 2);
                 if (d < 0 || d > distance || d >= bestDistance) continue;
                 bestDistance = d;
-                best = new RaycastHit2D { collider = c, distance = d, point = origin + dir * d, normal = normal };
+                best = new RaycastHit2D { collider = c, distance = d, normal = normal };
             }
             return best;
         }
@@ -257,7 +248,7 @@ namespace UnityEngine
             object argument = other;
             if (collision)
             {
-                argument = new Collision2D { collider = other, otherCollider = self };
+                argument = new Collision2D { collider = other };
             }
             foreach (var behaviour in self.gameObject.components.OfType<MonoBehaviour>().ToList())
                 if (!behaviour.destroyed && self.Live && other.Live) Messages.Call(behaviour, message, argument, true);
@@ -267,18 +258,13 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
         public Transform transform { get { return collider ? collider.transform : null; } }
     }
 
     public class Collider : Component
     {
         [SerializeField] bool colliderEnabled = true;
-        [SerializeField] bool trigger;
         public bool enabled { get { return colliderEnabled; } set { colliderEnabled = value; } }
-        public bool isTrigger { get { return trigger; } set { trigger = value; } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -308,10 +294,10 @@ namespace UnityEngine
             foreach (var c in Object.FindObjectsOfType<Collider>())
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0 || c.bounds.Contains(origin)) continue;
-                float d = c.bounds.Intersect(origin, dir, out var normal, 3);
+                float d = c.bounds.Intersect(origin, dir, out _, 3);
                 if (d < 0 || d > maxDistance || d >= best) continue;
                 best = d;
-                hitInfo = new RaycastHit { collider = c, distance = d, point = origin + dir * d, normal = normal };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider != null;
         }
