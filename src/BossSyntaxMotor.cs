@@ -77,6 +77,7 @@ public class BossSyntaxMotor : MonoBehaviour,IEnemyMotor
         isReadyToAttack = false;
         spawnedSkulls = new List<Transform>();
         teleportInterval = Random.Range(2, 2);
+        rend = this.GetComponent<Renderer> ();
         rend.material.color = Color.clear;
     }
 
@@ -188,16 +189,16 @@ public class BossSyntaxMotor : MonoBehaviour,IEnemyMotor
 		while (elapsedTime < time)
 		{
 			// The collider turns off halfway (0.4 s) through fading out and back on halfway
-			// through fading in. Black + clear is fully transparent black.
+			// through fading in. Color.clear is fully transparent black.
 			if (elapsedTime >= time/2)
 			{
 				bossCollider.enabled = false;
 			}
-			rend.material.color = Color.Lerp(Color.white , Color.black + Color.clear, (elapsedTime / time));
+			rend.material.color = Color.Lerp(Color.white , Color.clear, (elapsedTime / time));
 			elapsedTime += Time.deltaTime;
 			yield return new WaitForEndOfFrame();
 		}
-		rend.material.color = Color.black + Color.clear;
+		rend.material.color = Color.clear;
     }
 
 	IEnumerator FadeIn()
@@ -210,7 +211,7 @@ public class BossSyntaxMotor : MonoBehaviour,IEnemyMotor
 			{
 				bossCollider.enabled = true;
 			}
-			rend.material.color = Color.Lerp(Color.black + Color.clear , Color.white, (elapsedTime / time));
+			rend.material.color = Color.Lerp(Color.clear , Color.white, (elapsedTime / time));
 			elapsedTime += Time.deltaTime;
 			yield return new WaitForEndOfFrame();
 		}

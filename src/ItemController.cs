@@ -29,6 +29,14 @@ public class ItemController : MonoBehaviour {
         
     }
     
+    void OnSpawned() {
+        // A reused item pops and bounces again; a first spawn pops in Start, which runs after this.
+        if (body) {
+            hasBounced = false;
+            Start();
+        }
+    }
+    
     void OnCollisionEnter2D(Collision2D other) {
         // The first landing adds a second, smaller hop.
         if (!hasBounced) {

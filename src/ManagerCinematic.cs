@@ -114,7 +114,7 @@ public class ManagerCinematic : MonoBehaviour
 
 				ActiveAction = _currentActions[i];
 				// Every step except the last waits until _waitForNextAction is cleared (a walk
-				// clears it when it ends) before the next begins.
+				// clears it when it ends, the other steps at once) before the next begins.
 				_waitForNextAction = i < _currentActions.Count - 1;
 				
 				switch (_currentActions[i].Action)
@@ -122,10 +122,12 @@ public class ManagerCinematic : MonoBehaviour
 					case CinematicAction.ActionType.CameraToTarget: 
 						
 						Debug.Log("Cinematic: Moving Camera To Target");
+						_waitForNextAction = false;
 
 						break;
 
 					case CinematicAction.ActionType.CameraToPlayer:
+						_waitForNextAction = false;
 						break;
 						
 					case CinematicAction.ActionType.MovePlayer:

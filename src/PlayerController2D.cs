@@ -554,6 +554,7 @@ public class PlayerController2D : MonoBehaviour
         }
         isHanging = false;
         isClimbing = false;
+        canClimb = false;
         isInputEnabled = true;
     }
 

@@ -244,6 +244,8 @@ public class PlayerManager : BaseActorManager {
 		// The knockback points away from the hitter's x: 5 right or -5 left, with 8 upward.
 		if (gameObject.transform.position.x > posx)
 			knockRight = true;
+		else
+			knockRight = false;
 
 		controller.BumpIntoEnemy(new Vector2 (knockRight == true ? 5 : -5, 8f));
 		

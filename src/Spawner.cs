@@ -307,6 +307,7 @@ public class Spawner : MonoBehaviour
 			case SpawnType.Slime:
 			case SpawnType.Zombie:
 			case SpawnType.Skeleton01:
+			case SpawnType.ThornWall:
 			case SpawnType.AxeKnight:
 			case SpawnType.FlyEyeLong:
 			case SpawnType.FlyEyeShort:

@@ -9,8 +9,9 @@ public class SpriralOrbitSpell : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Orbitals circle because this parent turns around z at rotationSpeed degrees per second.
-		transform.Rotate(0.0f, 0.0f, rotationSpeed*	Time.deltaTime);
+		// Orbitals circle because this parent turns around z at rotationSpeed degrees per second,
+		// counter-clockwise (left) when spinLeft is set, else clockwise.
+		transform.Rotate(0.0f, 0.0f, (spinLeft ? rotationSpeed : -rotationSpeed)*	Time.deltaTime);
 
 		foreach (GameObject o in orbitals)
 		{

@@ -22,7 +22,7 @@ public static class UtilityExtensions
         var props = type.GetProperties();
         foreach (var prop in props)
         {
-            if (!prop.CanWrite || !prop.CanWrite || prop.Name == "name" || prop.PropertyType.Equals(typeof(Material)) || prop.PropertyType.Equals(typeof(Material[]))) continue;
+            if (!prop.CanWrite || !prop.CanRead || prop.Name == "name" || prop.PropertyType.Equals(typeof(Material)) || prop.PropertyType.Equals(typeof(Material[]))) continue;
             prop.SetValue(dst, prop.GetValue(original, null), null);
         }
         return dst as T;
@@ -33,7 +33,7 @@ public static class UtilityExtensions
         var t = TimeSpan.FromSeconds(seconds);
         string answer = t.Hours > 0 ? t.Hours.ToString("00") + "h:" : string.Empty;
         answer += t.Minutes > 0 ? t.Minutes.ToString("00") + "m:" : string.Empty;
-        answer += t.Seconds > 0 ? t.Seconds.ToString("00") + "s" : string.Empty;
+        answer += t.Seconds.ToString("00") + "s";
 
         return answer;
     }

@@ -196,6 +196,7 @@ public class MenuAndSystemTests
         var M = ManagerCinematic.CinematicAction.ActionType.MovePlayer;
         float x = pm.transform.position.x;
         cinematic.Begin(new List<ManagerCinematic.CinematicAction> {
+            new ManagerCinematic.CinematicAction(ManagerCinematic.CinematicAction.ActionType.CameraToTarget),
             new ManagerCinematic.CinematicAction(A),
             new ManagerCinematic.CinematicAction(M, 0.4f, null, Vector3.left, 1f),
             new ManagerCinematic.CinematicAction(M, 0, null, Vector3.right, 0.2f) });
@@ -284,6 +285,7 @@ public class MenuAndSystemTests
             { "lv", new List<Vector3> { new Vector3(4, 5, 6) } }, { "lq", new List<Quaternion> { q, Quaternion.identity } } };
         Prefs.Clear();
         foreach (var kv in values) Prefs.Save(kv.Key, (dynamic)kv.Value);
+        Prefs.Save<string>("unset", null);
         string file = Path.Combine(Play.SaveFolder, "rules.data");
         Prefs.Save(file);
         Prefs.Clear();
@@ -296,6 +298,7 @@ public class MenuAndSystemTests
             if (kv.Value is IEnumerable list && !(kv.Value is string)) Assert.Equal(list.Cast<object>(), ((IEnumerable)loaded).Cast<object>());
             else Assert.Equal(kv.Value, loaded);
         }
+        Assert.Null(Prefs.Load<string>("unset"));
         Assert.Equal(7, Prefs.Load("missing", 7));
         Prefs.Clear();
     }
@@ -397,7 +400,7 @@ public class MenuAndSystemTests
 
         Assert.Equal("01h:02m:05s", UtilityExtensions.FormatTime(3725));
         Assert.Equal("01h:05s", UtilityExtensions.FormatTime(3605));
-        Assert.Equal("", UtilityExtensions.FormatTime(0.5f));
+        Assert.Equal("00s", UtilityExtensions.FormatTime(0.5f));
         Assert.Equal(new Vector2(1, 2), new Vector3(1, 2, 3).ToVector2());
         Assert.Equal(-1f, Vector2.right.AngleDirTo(Vector2.up));
         Assert.Equal(1f, UtilityExtensions.AngleDir(Vector2.up, Vector2.right));

@@ -114,7 +114,7 @@ public class PlayerTests
     {
         Play.StartRun();
         Block(13, 1.5f, 2, 3);
-        Zone("ClimbGrip", 14, 3, 0.5f, 0.5f);
+        Zone("ClimbGrip", 14, 3, 2, 0.5f);
         Play.Keys("A", 60);
         Play.Keys("Space", 45);
         Assert.True(C.isHanging);
@@ -335,25 +335,32 @@ public class PlayerTests
         Play.StartRun();
         GameDataManager.GemsCollected = 5;
         UnityEngine.Random.InitState(3);
-        var gem = Spawn(GameObject.Find("BarrelSpawner").GetComponent<Spawner>().loot[0], Pos.x - 4, 1);
+        var prefab = GameObject.Find("BarrelSpawner").GetComponent<Spawner>().loot[0];
+        var gem = Spawn(prefab, Pos.x - 4, 1);
         var body = gem.GetComponent<Rigidbody2D>();
-        float x = gem.position.x, top = 0;
-        int rises = 0;
-        for (int i = 0; i < 100; i++)
+        void PopsBouncesOnceAndStops()
         {
-            float vy = body.velocity.y;
-            Play.Keys("-", 1);
-            if (vy <= 0 && body.velocity.y > 0) rises++;
-            top = Math.Max(top, gem.position.y);
+            float x = gem.position.x, top = 0;
+            int rises = 0;
+            for (int i = 0; i < 100; i++)
+            {
+                float vy = body.velocity.y;
+                Play.Keys("-", 1);
+                if (vy <= 0 && body.velocity.y > 0) rises++;
+                top = Math.Max(top, gem.position.y);
+            }
+            Assert.Equal(2, rises);
+            Assert.True(top > 1.5f && gem.position.x != x);
+            Assert.Equal(Vector2.zero, body.velocity);
+            Assert.Equal(0.25f, gem.position.y, 2);
         }
-        Assert.Equal(2, rises);
-        Assert.True(top > 1.5f && gem.position.x != x);
-        Assert.Equal(Vector2.zero, body.velocity);
-        Assert.Equal(0.25f, gem.position.y, 2);
+        PopsBouncesOnceAndStops();
         Play.Keys("A", 40);
         Assert.False(On(gem));
         Assert.Equal(6, GameDataManager.GemsCollected);
         Assert.Equal("6", Gui.GemText.text);
+        Assert.Same(gem, Spawn(prefab, Pos.x - 4, 1));
+        PopsBouncesOnceAndStops();
     }
 
     [Fact]

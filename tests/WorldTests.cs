@@ -245,14 +245,16 @@ public class WorldTests
 			watch = New<ActionPlayerDeathWatch>("Watch", 0, 50);
 		});
 		watch.isInBossFight = true;
-		spot.Spawn();
+		Assert.DoesNotContain("Exception", Play.Logged(spot.Spawn));
 		var boss = Spawned<BossSyntaxMotor>(spot);
 		var look = boss.GetComponent<Renderer>().material;
 		Play.Keys("-", 1);
 		Assert.True(look.color.r < 0.1f);
 		Play.Keys("-", 45);
 		Assert.Equal(Color.white, look.color);
-		Play.Keys("-", 140);
+		for (int i = 0; i < 140 && boss.transform.position != spot.targetList[1].position; i++) Play.Keys("-", 1);
+		Assert.Equal(0, look.color.a);
+		Play.Keys("-", 45);
 		var skull = Assert.Single(boss.spawnedSkulls);
 		Assert.True(boss.transform.position == spot.targetList[1].position && boss.GetComponent<Animator>().currentState == "attack" && Pool("Enemies").IsSpawned(skull));
 		Attack(30); Attack(30); Attack();
@@ -327,7 +329,7 @@ public class WorldTests
 			var it = item();
 			var enemy = it.GetComponent<EnemyManager>();
 			if (pool == "Breakables") Assert.Same(s.loot, it.GetComponent<BreakableManager>().loot);
-			if (enemy && t != ST.ThornWall)
+			if (enemy)
 				Assert.True(enemy.SourcedSpawner == s && enemy.IsPlayerDeathActionsClearedOnDeath && enemy.actionDeathTrigger && enemy.actionDeathTrigger == it.GetComponent<ActionDeathTrigger>() && (t == ST.BossSyntax || enemy.Loot == s.loot), t.ToString());
 			if (t == ST.Skeleton01 || t == ST.AxeKnight) Assert.Equal(-1, it.localScale.x);
 			s.DeSpawn();

@@ -24,8 +24,13 @@ public static class PlayerPrefs
     private static readonly string saveFilePath = Application.persistentDataPath + "/save.data";
 
     static PlayerPrefs() {
-      if (File.Exists(saveFilePath))
-          Load();
+      if (File.Exists(saveFilePath)) {
+          try {
+              Load();
+          } catch (Exception e) {
+              Debug.LogError("PlayerPrefs(): Could not load the save file '" + saveFilePath + "': " + e.Message);
+          }
+      }
     }
 
     public static bool HasKey(string key) {
@@ -96,11 +101,14 @@ public static class PlayerPrefs
     public static void Load(string filePath) {
         Debug.Log("Loading Save File at: " + filePath);
         Stream stream = File.Open(filePath, FileMode.Open);
-        BinaryFormatter bf = new BinaryFormatter();
-        bf.Binder = new VersionDeserializationBinder();
-        SaveData saveData = (SaveData)bf.Deserialize(stream);
-        PackedData = saveData.PackedData;
-        stream.Close();
+        try {
+            BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new VersionDeserializationBinder();
+            SaveData saveData = (SaveData)bf.Deserialize(stream);
+            PackedData = saveData.PackedData;
+        } finally {
+            stream.Close();
+        }
         if (playerPrefsHashtable.Count > 0)
             playerPrefsHashtable.Clear();
         UnpackData();
@@ -111,6 +119,9 @@ public static class PlayerPrefs
         IDictionaryEnumerator keyEnumerator = playerPrefsHashtable.GetEnumerator();
         PackedData = string.Empty;
         while (keyEnumerator.MoveNext()) {
+            // A null value has no type to pack; it is left out and loads as the default.
+            if(keyEnumerator.Value == null)
+                continue;
             if(PackedData != string.Empty)
                 PackedData += " ; ";
             PackedData += EscapeNonSeperators(keyEnumerator.Key.ToString()) + " : " + EscapeNonSeperators(Encode(keyEnumerator.Value)) + " : " + keyEnumerator.Value.GetType();
