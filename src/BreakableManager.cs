@@ -15,11 +15,23 @@ public class BreakableManager: MonoBehaviour
 		public GameObject[] loot;
 
 		public int enemyHealth = 3;
+		private int maxHealth;
+
+	    void Awake ()
+	    {
+            maxHealth = enemyHealth;
+	    }
 
 	    void Start ()
 	    {
             audioManager = FindObjectOfType<AudioManager>();
             rend = GetComponent<Renderer>();
+	    }
+
+	    // Pooled breakables are reused, so health is refilled on every spawn.
+	    void OnSpawned ()
+	    {
+            enemyHealth = maxHealth;
 	    }
 
 	    public void giveDamage (int damage, BaseWeaponController.DamageType type)

@@ -22,8 +22,12 @@ public class MotorFlyEye : MonoBehaviour, IEnemyMotor {
     {
         body = GetComponent<Rigidbody2D>();
         enemy = GetComponent<EnemyManager>();
-        // The patrol centre is the start position taken once in Start, not the position at each
-        // spawn.
+        // The patrol centre is the start position, taken again at each spawn from the pool.
+        startX = transform.position.x;
+    }
+
+    void OnSpawned()
+    {
         startX = transform.position.x;
     }
 

@@ -30,6 +30,12 @@ public class MotorSlime : MonoBehaviour, IEnemyMotor {
 		startX = transform.position.x;
     }
 
+    // A reused slime wanders around the point it was spawned at this time.
+    void OnSpawned()
+    {
+        startX = transform.position.x;
+    }
+
     void FixedUpdate()
     {
         if (isActive)

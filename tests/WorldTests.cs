@@ -175,6 +175,11 @@ public class WorldTests
 		Assert.True(min[1] > 117.9f && min[1] < 118.2f && max[1] > 121.8f && max[1] < 122.1f, "slime");
 		Assert.True(min[2] > 136.8f && min[2] < 137.1f && max[2] > 142.9f && max[2] < 143.2f, "eye");
 		Assert.InRange(idle, 150, 250);
+		// Spawned again 4 further right: they keep to the new spawn point.
+		foreach (var s in spots.Skip(1)) { s.DeSpawn(); s.transform.position += Vector3.right * 4; s.Spawn(); }
+		min = foes.Select(X).ToArray();
+		for (int f = 0; f < 300; f++) { Play.Keys("-", 1); for (int i = 1; i < 3; i++) min[i] = Math.Min(min[i], X(foes[i])); }
+		Assert.True(min[1] > 121.8f && min[2] > 140.7f, "respawned");
 	}
 
 	[Fact]
@@ -392,6 +397,8 @@ public class WorldTests
 		Attack();
 		Assert.False(barrel.gameObject.activeSelf || Pool("Breakables").IsSpawned(barrel.transform));
 		Assert.True(Au.audioEnemyDeath.clip.name == "sound10" && Live("Particles", "HitSpark") == 2 && Loot() == loot + 2);
+		GameObject.Find("BarrelSpawner").GetComponent<Spawner>().ReSpawn();
+		Assert.True(barrel.gameObject.activeSelf && barrel.enemyHealth == Barrel.enemyHealth);
 	}
 
 	static ActionTrigger Plate(float x, ActionDoor target)
