@@ -69,7 +69,8 @@ public class BossSyntaxMotor : MonoBehaviour,IEnemyMotor
     }
 
     /// <summary>
-    /// PoolManager calls this on reuse from the pool. It resets the boss to hidden and waiting.
+    /// PoolManager calls this on every spawn, the first one before Start. It resets the boss to
+    /// hidden and waiting.
     /// </summary>
     private void OnSpawned()
     {
