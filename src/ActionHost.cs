@@ -88,9 +88,9 @@ public class ActionHost : MonoBehaviour, IEquatable<ActionHost> {
     {
         // Uses the 3D Collider, not the 2D trigger collider, so the block needs both.
         Vector3 targetCenter = TargetHost.GetComponent<Collider>().bounds.center;
-        Vector3 targetToPlayer = (targetCenter - PlayerManager.Instance.transform.position).normalized;
+        Vector3 playerToTarget = (targetCenter - PlayerManager.Instance.transform.position).normalized;
         // Dot of 0.5 or more means the player faces within about 60 degrees of the block centre.
-        float forwardness = Vector3.Dot(targetToPlayer, PlayerManager.Instance.transform.forward);
+        float forwardness = Vector3.Dot(playerToTarget, PlayerManager.Instance.transform.forward);
         Debug.Log("InteractWithBlock():TEST-UseAction-> " + TargetHost.name + " " + (isPressed ? "(down)" : "(up)") + " facing[" + forwardness + "]");
 
         //if pressing down, and player is facing toward the target

@@ -15,7 +15,7 @@ public class AttackEnemy : MonoBehaviour
     PlayerManager player;
     private Transform myTransform;
     private bool inTrigger = false;
-    private float lastDamage = 0;
+    private float timeSinceLastDamage = 0;
 
     private void Awake()
     {
@@ -34,7 +34,7 @@ public class AttackEnemy : MonoBehaviour
                 if (other.tag == "Player")
                 {
                     player.takeDamage(Damage, myTransform.position.x);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 break;
@@ -42,20 +42,20 @@ public class AttackEnemy : MonoBehaviour
                 if (other.tag == "Enemy")
                 {
                     other.GetComponent<EnemyManager>().giveDamage(Damage, Type);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 if (other.tag == "Breakable")
                 {
                     other.GetComponent<BreakableManager>().giveDamage(Damage, Type);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 // Ghosts take only Magic damage.
                 if (other.tag == "Ghost" && Type == BaseWeaponController.DamageType.Magic)
                 {
                     other.GetComponent<EnemyManager>().giveDamage(Damage, Type);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 break;
@@ -63,25 +63,25 @@ public class AttackEnemy : MonoBehaviour
                 if (other.tag == "Player")
                 {
                     player.takeDamage(Damage, myTransform.position.x);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 if (other.tag == "Enemy")
                 {
                     other.GetComponent<EnemyManager>().giveDamage(Damage, Type);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 if (other.tag == "Breakable")
                 {
                     other.GetComponent<BreakableManager>().giveDamage(Damage, Type);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 if (other.tag == "Ghost" && Type == BaseWeaponController.DamageType.Magic)
                 {
                     other.GetComponent<EnemyManager>().giveDamage(Damage, Type);
-                    lastDamage = 0;
+                    timeSinceLastDamage = 0;
                     inTrigger = true;
                 }
                 break;
@@ -94,8 +94,8 @@ public class AttackEnemy : MonoBehaviour
     /// </summary>
     void OnTriggerStay2D(Collider2D other)
     {
-        lastDamage += Time.deltaTime;
-        if (lastDamage >= 0.8f)
+        timeSinceLastDamage += Time.deltaTime;
+        if (timeSinceLastDamage >= 0.8f)
         {
             switch (Enemy)
             {
@@ -103,36 +103,36 @@ public class AttackEnemy : MonoBehaviour
                     if (other.tag == "Player")
                     {
                         player.takeDamage(Damage, myTransform.position.x);
-                        lastDamage = 0;
+                        timeSinceLastDamage = 0;
                     }
                     break;
                 case whatIsEnemy.Enemy:
                     if (other.tag == "Enemy")
                     {
                         other.GetComponent<EnemyManager>().giveDamage(Damage, Type);
-                        lastDamage = 0;
+                        timeSinceLastDamage = 0;
                     }
                     if (other.tag == "Breakable")
                     {
                         other.GetComponent<BreakableManager>().giveDamage(Damage, Type);
-                        lastDamage = 0;
+                        timeSinceLastDamage = 0;
                     }
                     break;
                 case whatIsEnemy.Both:
                     if (other.tag == "Player")
                     {
                         player.takeDamage(Damage, myTransform.position.x);
-                        lastDamage = 0;
+                        timeSinceLastDamage = 0;
                     }
                     if (other.tag == "Enemy")
                     {
                         other.GetComponent<EnemyManager>().giveDamage(Damage, Type);
-                        lastDamage = 0;
+                        timeSinceLastDamage = 0;
                     }
                     if (other.tag == "Breakable")
                     {
                         other.GetComponent<BreakableManager>().giveDamage(Damage, Type);
-                        lastDamage = 0;
+                        timeSinceLastDamage = 0;
                     }
                     break;
             }
@@ -147,17 +147,17 @@ public class AttackEnemy : MonoBehaviour
         if (other.tag == "Player")
         {
             inTrigger = false;
-            lastDamage = 0;
+            timeSinceLastDamage = 0;
         }
         if (other.tag == "Enemy")
         {
             inTrigger = false;
-            lastDamage = 0;
+            timeSinceLastDamage = 0;
         }
         if (other.tag == "Breakable")
         {
             inTrigger = false;
-            lastDamage = 0;
+            timeSinceLastDamage = 0;
         }
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class BoomerangController : MonoBehaviour {
 	private Rigidbody2D body;
 	private AudioManager audioManager;
-	private MotorAxeArmor player;
+	private MotorAxeArmor axeArmor;
 	
 	public float speed;
 	public float angle;//滑翔角度
@@ -18,11 +18,11 @@ public class BoomerangController : MonoBehaviour {
 	void Awake () {
 		body = GetComponent<Rigidbody2D>();
 		audioManager = FindObjectOfType<AudioManager>();
-		player = FindObjectOfType<MotorAxeArmor>();
+		axeArmor = FindObjectOfType<MotorAxeArmor>();
 		
 		body.velocity = new Vector2(0,0);
-		// Unlike the other weapons, speed flips when the player's x scale is positive.
-		if (player.transform.localScale.x > 0.0f) {
+		// Unlike the other weapons, speed flips when the axe armor's x scale is positive.
+		if (axeArmor.transform.localScale.x > 0.0f) {
 			this.speed = -this.speed;
 			Vector3 ls = this.transform.localScale;
 			ls.x *= -1.0f;

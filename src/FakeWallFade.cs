@@ -9,11 +9,11 @@ using CreativeSpore.SuperTilemapEditor;
 /// exit.
 /// </summary>
 public class FakeWallFade : MonoBehaviour {
-    Tilemap tile;
+    Tilemap tilemap;
 
 	// Use this for initialization
 	void Start () {
-        tile = transform.parent.GetComponent<Tilemap>();
+        tilemap = transform.parent.GetComponent<Tilemap>();
 	}
 
     public void FadeOut()
@@ -35,13 +35,13 @@ public class FakeWallFade : MonoBehaviour {
         while (elapsedTime < time)
         {
             // Over 0.5 seconds: at 0.25 seconds the colour is halfway between white and clear.
-            tile.Material.color = Color.Lerp(Color.white, Color.clear, elapsedTime / time);
+            tilemap.Material.color = Color.Lerp(Color.white, Color.clear, elapsedTime / time);
             elapsedTime += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
         // The final value is set after the loop because the last frame usually stops short of
         // exactly 1.
-        tile.Material.color = Color.clear;
+        tilemap.Material.color = Color.clear;
     }
 
     IEnumerator fadeIn()
@@ -50,11 +50,11 @@ public class FakeWallFade : MonoBehaviour {
         float time = .5f;
         while (elapsedTime < time)
         {
-            tile.Material.color = Color.Lerp(Color.clear, Color.white, elapsedTime / time);
+            tilemap.Material.color = Color.Lerp(Color.clear, Color.white, elapsedTime / time);
             elapsedTime += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
-        tile.Material.color = Color.white;
+        tilemap.Material.color = Color.white;
     }
 
     void OnTriggerEnter2D(Collider2D other)

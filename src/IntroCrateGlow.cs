@@ -20,8 +20,8 @@ public class IntroCrateGlow : MonoBehaviour {
         glowValue = Mathf.PingPong(Time.time * glowSpeed, 1.0f);
         
         // Only alpha changes. The sprite's colour is kept.
-        Color alpha = rend.color;
-        alpha.a = glowValue;
-        rend.color = alpha;
+        Color color = rend.color;
+        color.a = glowValue;
+        rend.color = color;
     }
 }

@@ -181,12 +181,12 @@ public class PlayerManager : BaseActorManager {
 	#endregion
 
 	// Take damage from enemies
-	public void takeDamage(int damage, float position) {
+	public void takeDamage(int damage, float posx) {
 		// While immune, hits are ignored completely, including their damage.
 		if (!isHitImmune) {
 			Debug.Log ("i'm hit");
 			StartCoroutine (justHitTimer ());
-			StartCoroutine (hitToggle (damage, position));
+			StartCoroutine (hitToggle (damage, posx));
 		}
 	}
 
