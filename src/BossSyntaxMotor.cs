@@ -121,8 +121,7 @@ public class BossSyntaxMotor : MonoBehaviour,IEnemyMotor
 	{
         var filter = from x in teleportChoiceIndexes
                      where x != lastTeleportIndex
-                     select x into y
-                     select y;
+                     select x;
         List<int> filteredIndexes = filter.ToList();
 
         int randomPointIndex = filteredIndexes[Random.Range(0, filteredIndexes.Count)];

@@ -10,8 +10,7 @@ public class DoorController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// A child named "Spawn" must exist, or this throws during Start.
-		var spawn = transform.FindChild("Spawn").transform;
-		SpawnPosition = spawn.position;
+		SpawnPosition = transform.FindChild("Spawn").position;
 	}
 	void OnTriggerEnter2D(Collider2D other) {
 		Debug.Log("Entered Door: " + name);

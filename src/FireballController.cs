@@ -87,8 +87,8 @@ public class FireballController : BaseWeaponController {
 		
 		if (other.tag == "FireGemSwitch")  { //碰到火焰按鈕
 			ActionTrigger actionTrigger = other.GetComponent<ActionTrigger>();
-			// The bool cast checks that the component exists before firing it.
-			if ( (bool)actionTrigger )
+			// Checks that the component exists before firing it.
+			if (actionTrigger)
 				actionTrigger.FireTrigger();
 		}
 	}

@@ -119,7 +119,7 @@ public class GUIManager : MonoBehaviour {
 		//set utils
 		Cursor.lockState = CursorLockMode.Locked;
 		
-		weaponImage = CurrentWeapon.gameObject.GetComponent<Image>();
+		weaponImage = CurrentWeapon.GetComponent<Image>();
 		defaultWeaponSprite = weaponImage.sprite;
 
 		// Slide positions for the option and stage panels in anchored units; they slide from above

@@ -11,7 +11,7 @@ public class ItemController : MonoBehaviour {
     
     public int itemValue = 1;
     
-    float angle;
+    float sideForce;
     bool hasBounced = false;
     
     public int pickupSound;
@@ -24,8 +24,8 @@ public class ItemController : MonoBehaviour {
         // Drops pop up with a random sideways push between -40 and 40.
         body = GetComponent<Rigidbody2D>();
         
-        angle = Random.Range(-40f, 40f);
-        body.AddForce(new Vector2(angle, 600));
+        sideForce = Random.Range(-40f, 40f);
+        body.AddForce(new Vector2(sideForce, 600));
         
     }
     
@@ -40,7 +40,7 @@ public class ItemController : MonoBehaviour {
     void OnCollisionEnter2D(Collision2D other) {
         // The first landing adds a second, smaller hop.
         if (!hasBounced) {
-            body.AddForce(new Vector2(angle, 500));
+            body.AddForce(new Vector2(sideForce, 500));
             hasBounced = true;
         } else {
             // Every later collision stops the item dead.
@@ -72,7 +72,7 @@ public class ItemController : MonoBehaviour {
             }
             // The effect is spawned before despawning, while this transform's position is still
             // valid.
-            Transform ins = PathologicalGames.PoolManager.Pools["Particles"].Spawn(effect, transform.position, transform.rotation);
+            PathologicalGames.PoolManager.Pools["Particles"].Spawn(effect, transform.position, transform.rotation);
             AudioManager.Instance.PlayGemCollected(pickupSound);
             // This item must have come from the "Items" pool.
             PathologicalGames.PoolManager.Pools["Items"].Despawn(this.transform);

@@ -110,8 +110,6 @@ public class ManagerCinematic : MonoBehaviour
 				if(_currentActions[i].Delay != 0)
 					yield return new WaitForSeconds(_currentActions[i].Delay);
 
-				Transform target = _currentActions[i].Target;
-
 				ActiveAction = _currentActions[i];
 				// Every step except the last waits until _waitForNextAction is cleared (a walk
 				// clears it when it ends, the other steps at once) before the next begins.

@@ -213,7 +213,7 @@ public class MotorAxeArmor : MonoBehaviour, IEnemyMotor {
     {
         if (highSpawn && weapon)
         {
-            GameObject arrow = (GameObject)Instantiate(weapon, highSpawn.transform.position, highSpawn.transform.rotation);
+            Instantiate(weapon, highSpawn.transform.position, highSpawn.transform.rotation);
         }
     }
 
@@ -221,7 +221,7 @@ public class MotorAxeArmor : MonoBehaviour, IEnemyMotor {
     {
         if (lowSpawn && weapon)
         {
-            GameObject arrow = (GameObject)Instantiate(weapon, lowSpawn.transform.position, lowSpawn.transform.rotation);
+            Instantiate(weapon, lowSpawn.transform.position, lowSpawn.transform.rotation);
         }
     }
 }

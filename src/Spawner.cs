@@ -454,7 +454,7 @@ public class Spawner : MonoBehaviour
 	}
 	
 	
-	// Called by the System Editor
+	// Called by the Unity Editor
 	private void OnDrawGizmos()
 	{
 		// Editor style preview

@@ -21,12 +21,12 @@ public class TouchControl : MonoBehaviour
                 Touch t = Input.GetTouch(i);
                 if (t.phase == TouchPhase.Began)
                 {
-                    firstPressPos = new Vector2(t.position.x, t.position.y);
+                    firstPressPos = t.position;
                 }
                 if (t.phase == TouchPhase.Ended)
                 {
-                    secondPressPos = new Vector2(t.position.x, t.position.y);
-                    currentSwipe = new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
+                    secondPressPos = t.position;
+                    currentSwipe = new Vector2(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
 
                     // Make it into a unit vector
                     currentSwipe.Normalize();

@@ -25,7 +25,7 @@ public static class UtilityExtensions
             if (!prop.CanWrite || !prop.CanRead || prop.Name == "name" || prop.PropertyType.Equals(typeof(Material)) || prop.PropertyType.Equals(typeof(Material[]))) continue;
             prop.SetValue(dst, prop.GetValue(original, null), null);
         }
-        return dst as T;
+        return dst;
     }
 
     public static string FormatTime(float seconds)
@@ -50,9 +50,7 @@ public static class UtilityExtensions
 
     public static float AngleDir(Vector2 A, Vector2 B)
     {
-        float D = A.x * -B.y + A.y * B.x;
-
-        return D;
+        return A.x * -B.y + A.y * B.x;
     }
 
     public static float AngleDirTo(this Vector3 fwd, Vector3 targetDir, Vector3 up)

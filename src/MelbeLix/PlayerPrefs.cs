@@ -141,20 +141,20 @@ public static class PlayerPrefs
     }
 
     private static string EscapeNonSeperators(string inputToEscape) {
-        inputToEscape = inputToEscape.Replace(":", ("\\" + ":"));
-        inputToEscape = inputToEscape.Replace(";", ("\\" + ";"));
+        inputToEscape = inputToEscape.Replace(KEY_VALUE_SEPERATOR, "\\" + KEY_VALUE_SEPERATOR);
+        inputToEscape = inputToEscape.Replace(PARAMETERS_SEPERATOR, "\\" + PARAMETERS_SEPERATOR);
         return inputToEscape;
     }
 
     private static string DeEscapeNonSeperators(string inputToDeEscape) {
-        inputToDeEscape = inputToDeEscape.Replace(("\\" + ":"), ":");
-        inputToDeEscape = inputToDeEscape.Replace(("\\" + ";"), ";");
+        inputToDeEscape = inputToDeEscape.Replace("\\" + KEY_VALUE_SEPERATOR, KEY_VALUE_SEPERATOR);
+        inputToDeEscape = inputToDeEscape.Replace("\\" + PARAMETERS_SEPERATOR, PARAMETERS_SEPERATOR);
         return inputToDeEscape;
     }
 
     public static object GetTypeValue(string typeName, string value) {
         switch(typeName) {
-            case "System.String": return value.ToString();
+            case "System.String": return value;
             case "System.Single": return Convert.ToSingle(value);
             case "System.Int32": return Convert.ToInt32(value);
             case "System.Boolean": return Convert.ToBoolean(value);
